@@ -1,0 +1,6 @@
+namespace Zentefen.AspNetCore.Authentication.EOffice
+{
+    internal class EOfficePropertyNames
+    {
+    }
+}
