@@ -47,13 +47,21 @@ namespace Zentefen.AspNetCore.Authentication.EOffice.Tests
         }
 
         private static Task<AuthenticateResult> Authenticate(IServiceProvider provider, string scheme, string uid, long timestamp, string secret)
-        {
-            // 每个请求一个作用域，与宿主相同。
-            var context = new DefaultHttpContext { RequestServices = provider.CreateScope().ServiceProvider };
-            context.Request.Form = new FormCollection(new Dictionary<string, StringValues>
+            => Authenticate(provider, scheme, new Dictionary<string, StringValues>
             {
                 ["scheme"] = "app", ["sid"] = "1", ["uid"] = uid, ["timestamp"] = timestamp.ToString(), ["secret"] = secret,
             });
+
+        // form 为 null 时发送不带表单的请求。
+        private static Task<AuthenticateResult> Authenticate(IServiceProvider provider, string scheme, Dictionary<string, StringValues> form)
+        {
+            // 每个请求一个作用域，与宿主相同。
+            var context = new DefaultHttpContext { RequestServices = provider.CreateScope().ServiceProvider };
+            if (form != null)
+            {
+                context.Request.ContentType = "application/x-www-form-urlencoded";
+                context.Request.Form = new FormCollection(form);
+            }
             return context.RequestServices.GetRequiredService<IAuthenticationService>().AuthenticateAsync(context, scheme);
         }
 
@@ -88,7 +96,7 @@ namespace Zentefen.AspNetCore.Authentication.EOffice.Tests
         }
 
         [Fact]
-        public async Task RejectsWrongSecretStaleTimestampAndUnknownAlgorithm()
+        public async Task RejectsWrongSecretStaleTimestampUnknownAlgorithmAndMissingForm()
         {
             var provider = StartPlugin("MD5");
             var now = Now;
@@ -97,10 +105,17 @@ namespace Zentefen.AspNetCore.Authentication.EOffice.Tests
             var wrongSecret = await Authenticate(provider, "EOffice", "u1001", now, Md5Secret("u1002", now));
             var outOfWindow = await Authenticate(provider, "EOffice", "u1001", stale, Md5Secret("u1001", stale));
             var unknownAlgorithm = await Authenticate(StartPlugin("NoSuchHash"), "EOffice", "u1001", now, Md5Secret("u1001", now));
+            var noForm = await Authenticate(provider, "EOffice", null);
+            var missingUid = await Authenticate(provider, "EOffice", new Dictionary<string, StringValues>
+            {
+                ["timestamp"] = now.ToString(), ["secret"] = Md5Secret("u1001", now),
+            });
 
             Assert.Equal("Request signature is invalid.", wrongSecret.Failure?.Message);
             Assert.Contains("sliding window", outOfWindow.Failure?.Message);
             Assert.Contains("HashAlgorithm", unknownAlgorithm.Failure?.Message);
+            Assert.Equal("Request is not a form post.", noForm.Failure?.Message);
+            Assert.Equal("Request signature is invalid.", missingUid.Failure?.Message);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Security.Claims;
 using System.Security.Cryptography;
 using System.Text.Encodings.Web;
@@ -38,6 +39,11 @@ namespace Zentefen.AspNetCore.Authentication.EOffice
             await Task.CompletedTask;
             var properties = new AuthenticationProperties();
             properties.SetParameter("useclaim", true);
+            //非表单请求无法认证
+            if (!Context.Request.HasFormContentType)
+            {
+                return AuthenticateResult.Fail("Request is not a form post.", properties);
+            }
             //获取请求
             var reqeust = GetRequest();
             //获取滑动窗口
@@ -46,7 +52,7 @@ namespace Zentefen.AspNetCore.Authentication.EOffice
             var minMilliSeconds = unixTimeMilliSeconds - slidingMilliSeconds;
             var maxMilliSeconds = unixTimeMilliSeconds + slidingMilliSeconds;
             //创建Hash算法
-            var hash = HashAlgorithm.Create(Options.HashAlgorithm);
+            var hash = HashAlgorithm.Create(Options.HashAlgorithm ?? string.Empty);
             if (hash == null)
             {
                 Logger.LogError("Authentication hash algorithm {algorithm} instance is null", Options.HashAlgorithm);
@@ -56,6 +62,7 @@ namespace Zentefen.AspNetCore.Authentication.EOffice
             if (!reqeust.VerifySignature(hash, Options.HashSalt))
             {
                 Logger.LogWarning("Authentication request signature verify failed, user {userid}, timestamp {timestamp}, sign {sign}", reqeust.UserId, reqeust.TimeStamp, reqeust.Sign);
+                hash.Dispose();
                 return AuthenticateResult.Fail(Resource.RequestSignatureInvalid, properties);
             }
             //释放资源
@@ -72,7 +79,7 @@ namespace Zentefen.AspNetCore.Authentication.EOffice
             identity.AddClaim(new Claim(ClaimTypes.Name, string.Empty));
             //构造票据
             var principal = new ClaimsPrincipal(identity);
-            var ticket = new AuthenticationTicket(principal, properties, EOfficeAuthenticationDefaults.AuthenticationScheme);
+            var ticket = new AuthenticationTicket(principal, properties, Scheme.Name);
             return AuthenticateResult.Success(ticket);
         }
 
@@ -82,11 +89,11 @@ namespace Zentefen.AspNetCore.Authentication.EOffice
         private EOfficeAuthenticationRequest GetRequest()
         {
             var request = new EOfficeAuthenticationRequest();
-            request.Scheme = Context.Request.Form["scheme"][0];
-            request.SystemId = Context.Request.Form["sid"][0];
-            request.UserId = Context.Request.Form["uid"][0];
-            request.TimeStamp = long.TryParse(Context.Request.Form["timestamp"][0], out long r) ? r : 0;
-            request.Sign = Context.Request.Form["secret"][0];
+            request.Scheme = Context.Request.Form["scheme"].FirstOrDefault();
+            request.SystemId = Context.Request.Form["sid"].FirstOrDefault();
+            request.UserId = Context.Request.Form["uid"].FirstOrDefault();
+            request.TimeStamp = long.TryParse(Context.Request.Form["timestamp"].FirstOrDefault(), out long r) ? r : 0;
+            request.Sign = Context.Request.Form["secret"].FirstOrDefault();
             return request;
         }
     }
