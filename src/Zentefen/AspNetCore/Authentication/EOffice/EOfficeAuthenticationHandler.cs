@@ -45,7 +45,7 @@ namespace Zentefen.AspNetCore.Authentication.EOffice
                 return AuthenticateResult.Fail("Request is not a form post.", properties);
             }
             //获取请求
-            var reqeust = GetRequest();
+            var request = GetRequest();
             //获取滑动窗口
             var slidingMilliSeconds = Options.SlidingSeconds * 1000;
             var unixTimeMilliSeconds = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
@@ -59,23 +59,23 @@ namespace Zentefen.AspNetCore.Authentication.EOffice
                 return AuthenticateResult.Fail(string.Format(Resource.OptionHashAlgorithmInvalid, nameof(EOfficeAuthenticationOptions.HashAlgorithm)), properties);
             }
             //验签
-            if (!reqeust.VerifySignature(hash, Options.HashSalt))
+            if (!request.VerifySignature(hash, Options.HashSalt))
             {
-                Logger.LogWarning("Authentication request signature verify failed, user {userid}, timestamp {timestamp}, sign {sign}", reqeust.UserId, reqeust.TimeStamp, reqeust.Sign);
+                Logger.LogWarning("Authentication request signature verify failed, user {userid}, timestamp {timestamp}, sign {sign}", request.UserId, request.TimeStamp, request.Sign);
                 hash.Dispose();
                 return AuthenticateResult.Fail(Resource.RequestSignatureInvalid, properties);
             }
             //释放资源
             hash.Dispose();
             //校验时间戳
-            if (!reqeust.IsTimeStampInSliding(minMilliSeconds, maxMilliSeconds))
+            if (!request.IsTimeStampInSliding(minMilliSeconds, maxMilliSeconds))
             {
-                Logger.LogWarning("Authentication request timestamp out of sliding window, user {userid}, timestamp {timestamp}", reqeust.UserId, reqeust.TimeStamp);
+                Logger.LogWarning("Authentication request timestamp out of sliding window, user {userid}, timestamp {timestamp}", request.UserId, request.TimeStamp);
                 return AuthenticateResult.Fail("Request timestamp is out of the sliding window.", properties);
             }
             //构造声明
             var identity = new ClaimsIdentity(Scheme.Name);
-            identity.AddClaim(new Claim(ClaimTypes.NameIdentifier, reqeust.UserId));
+            identity.AddClaim(new Claim(ClaimTypes.NameIdentifier, request.UserId));
             identity.AddClaim(new Claim(ClaimTypes.Name, string.Empty));
             //构造票据
             var principal = new ClaimsPrincipal(identity);
@@ -92,7 +92,7 @@ namespace Zentefen.AspNetCore.Authentication.EOffice
             request.Scheme = Context.Request.Form["scheme"].FirstOrDefault();
             request.SystemId = Context.Request.Form["sid"].FirstOrDefault();
             request.UserId = Context.Request.Form["uid"].FirstOrDefault();
-            request.TimeStamp = long.TryParse(Context.Request.Form["timestamp"].FirstOrDefault(), out long r) ? r : 0;
+            request.TimeStamp = long.TryParse(Context.Request.Form["timestamp"].FirstOrDefault(), out long timeStamp) ? timeStamp : 0;
             request.Sign = Context.Request.Form["secret"].FirstOrDefault();
             return request;
         }
