@@ -44,8 +44,7 @@ namespace Zentefen.AspNetCore.Authentication.EOffice
             builder.Append(UserId)
                 .Append(salt)
                 .Append(TimeStamp);
-            var str = builder.ToString();
-            var sign = algorithm.ComputeHash(Encoding.UTF8.GetBytes(str));
+            var sign = algorithm.ComputeHash(Encoding.UTF8.GetBytes(builder.ToString()));
             var format = BitConverter.ToString(sign).Replace("-", string.Empty);
             var expected = Encoding.UTF8.GetBytes(format);
             var actual = Encoding.UTF8.GetBytes((Sign ?? string.Empty).ToUpperInvariant());
